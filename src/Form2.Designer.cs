@@ -18,7 +18,6 @@ namespace ESign
             txtFile.Name = "txtFile";
             txtFile.Size = new Size(360, 20);
             btnBrowse.Location = new Point(378, 12);
-            btnBrowse.Name = "btnBrowse";
             btnBrowse.Size = new Size(90, 23);
             btnBrowse.Text = "Chọn file...";
             btnBrowse.Click += btnBrowse_Click;

@@ -95,6 +95,8 @@ namespace ESign
                 // repeated signings do not overwrite each other.
                 strPathSaveFileOut = strTargetFile.Substring(0, strTargetFile.Length - 4) + "(" + string.Format("{0:yyyyMMdd HHmmss}", DateTime.Now) + ")" + "-Signed" + ".PDF";
                 bool bRes = false;
+                PdfReader reader = null;
+                FileStream fout = null;
                 try
                 {
                     String src = strTargetFile;
@@ -104,8 +106,8 @@ namespace ESign
                     // intermediate certificates.
                     Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                     IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
-                    PdfReader reader = new PdfReader(src);
-                    FileStream fout = new FileStream(dest, FileMode.Create);
+                    reader = new PdfReader(src);
+                    fout = new FileStream(dest, FileMode.Create);
                     // A version character of '\0' keeps the source PDF version.
                     PdfStamper stp = PdfStamper.CreateSignature(reader, fout, '\0');
                     PdfSignatureAppearance sap = stp.SignatureAppearance;
@@ -137,6 +139,8 @@ namespace ESign
                 catch (Exception ex)
                 {
                     bRes = false;
+                    fout?.Close();
+                    reader?.Close();
                     MessageBox.Show("Ký số không thành công", "NORVOVAN.CA - Thông báo", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 // Removes the intermediate PDF made by the converter whether or not signing

@@ -113,6 +113,11 @@ namespace iTextSharp.text.pdf
         {
             Document = PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Modify);
         }
+
+        public void Close()
+        {
+            Document.Dispose();
+        }
     }
 
     public class PdfStamper
@@ -167,8 +172,7 @@ namespace iTextSharp.text.pdf
             double scale = System.Math.Min(half.Width / image.PointWidth, half.Height / image.PointHeight), w = image.PointWidth * scale, h = image.PointHeight * scale;
             gfx.DrawImage(image, half.X + (half.Width - w) / 2, half.Y + (half.Height - h) / 2, w, h);
             half.X += rect.Width / 2;
-            string text = "Ký bởi: " + CertificateName + "\nNgày ký: " + System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss zzz")
-                + (Reason != null ? "\nLý do: " + Reason : "") + (Location != null ? "\nNơi ký: " + Location : "");
+            string text = "Ký bởi: " + CertificateName + "\nNgày ký: " + System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss zzz");
             new XTextFormatter(gfx).DrawString(text, Layer2Font.XFont, XBrushes.Black, half);
         }
 
