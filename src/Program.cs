@@ -116,13 +116,13 @@ namespace ESign
                     sap.Reason = null;
                     sap.Location = null;
                     //label hiển thị                
-                    iTextSharp.text.Rectangle ntext = new iTextSharp.text.Rectangle(50, 50, 400, 150);
-                    ntext.BackgroundColor = new BaseColor(255, 0, 0);
-                    ntext.BorderColor = iTextSharp.text.BaseColor.BLUE;
-                    ntext.GrayFill = 1.0f;
-                    ntext.BorderWidth = 1;
+                    Rectangle rect = new Rectangle(50, 50, 400, 150);
+                    rect.BackgroundColor = new BaseColor(255, 0, 0);
+                    rect.BorderColor = BaseColor.BLUE;
+                    rect.GrayFill = 1.0f;
+                    rect.BorderWidth = 1;
                     // The box goes on page 1; a null field name lets iText generate one.
-                    sap.SetVisibleSignature(ntext, 1, null);
+                    sap.SetVisibleSignature(rect, 1, null);
                     String FONT_LOCATION = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "TIMES.TTF");
                     // IDENTITY_H encoding lets the description text use Unicode characters, such
                     // as Vietnamese.
