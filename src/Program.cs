@@ -26,7 +26,7 @@ namespace ESign
             string strPathOUT = String.Empty;
             if (args != null && args.Length > 0)
             {
-                strPathOUT = args[0].ToString();
+                strPathOUT = args[0];
                 string strPathSaveFileOut = "";
                 string strTargetFile = "";
                 X509Certificate2 cert = null;
@@ -99,15 +99,13 @@ namespace ESign
                 FileStream fout = null;
                 try
                 {
-                    String src = strTargetFile;
-                    String dest = strPathSaveFileOut;
                     X509CertificateParser cp = new X509CertificateParser();
                     // The signature carries only the signer's own certificate, with no
                     // intermediate certificates.
                     Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                     IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
-                    reader = new PdfReader(src);
-                    fout = new FileStream(dest, FileMode.Create);
+                    reader = new PdfReader(strTargetFile);
+                    fout = new FileStream(strPathSaveFileOut, FileMode.Create);
                     // A version character of '\0' keeps the source PDF version.
                     PdfStamper stp = PdfStamper.CreateSignature(reader, fout, '\0');
                     PdfSignatureAppearance sap = stp.SignatureAppearance;
